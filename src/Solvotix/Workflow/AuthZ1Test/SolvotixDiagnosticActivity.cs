@@ -7,7 +7,6 @@ using Microsoft.ResourceManagement.WebServices.WSResourceManagement;
 using System.Collections.ObjectModel;
 using Microsoft.ResourceManagement.Workflow.Activities;
 using System.IO;
-using System.Workflow.ComponentModel.Compiler;
 
 namespace SolvoTix.Workflow.Activities
 {
