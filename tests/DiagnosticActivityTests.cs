@@ -51,6 +51,16 @@ public class DiagnosticActivityTests
     }
 
     [Fact]
+    public void ALogThatCannotBeWrittenDoesNotStopTheWorkflow()
+    {
+        var workflow = new SequentialWorkflow();
+        workflow.Activities.Add(new SolvotixDiagnosticActivity { LogActivityName = "Lost", LogFolder = Path.Combine(folder, "missing"), LogFile = "log.txt" });
+        workflow.Activities.Add(new SolvotixDiagnosticActivity { LogActivityName = "Diag", LogFolder = folder, LogFile = "log.txt" });
+        workflow.Run(new RequestType { TargetObjectType = "Person" });
+        Assert.Contains("Diag: Request Object Type    = \"Person\"", File.ReadAllText(Path.Combine(folder, "log.txt")));
+    }
+
+    [Fact]
     public void NoCurrentRequestReachesHandleFault()
     {
         Assert.Equal(new[] { "Diag: HandleFault, The workflow has no current request" }, RunWorkflow(null));

@@ -40,6 +40,18 @@ public class SettingsPartTests
         Box("txtFileName").Text = "audit.txt";
         var activity = (SolvotixDiagnosticActivity)part.GenerateActivityOnWorkflow(new SequentialWorkflow());
         Assert.Equal(new[] { "Audit", "/var/log", "audit.txt" }, new[] { activity.LogActivityName, activity.LogFolder, activity.LogFile });
+
+        // A log that can't be written (here a folder stands in its place) doesn't stop the part.
+        File.Delete("C:\\MyErrorLog.txt");
+        Directory.CreateDirectory("C:\\MyErrorLog.txt");
+        try
+        {
+            Assert.IsType<SolvotixDiagnosticActivity>(part.GenerateActivityOnWorkflow(new SequentialWorkflow()));
+        }
+        finally
+        {
+            Directory.Delete("C:\\MyErrorLog.txt");
+        }
     }
 
     [Fact]

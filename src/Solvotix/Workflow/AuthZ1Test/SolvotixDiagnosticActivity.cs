@@ -112,10 +112,17 @@ namespace SolvoTix.Workflow.Activities
 
         private void SimpleLogFunction(string functionName, string Message, EventLogEntryType type, int eventID, short category)
         {
-            using (StreamWriter tw = new System.IO.StreamWriter(Path.Combine(LogFolder, LogFile), true))
+            try
             {
-                tw.WriteLine(DateTime.Now.ToString("yyyy-MM-dd hh:mm:ss") + ": " + LogActivityName + ": " + functionName + ", " + Message);
-                tw.Close();
+                using (StreamWriter tw = new System.IO.StreamWriter(Path.Combine(LogFolder, LogFile), true))
+                {
+                    tw.WriteLine(DateTime.Now.ToString("yyyy-MM-dd hh:mm:ss") + ": " + LogActivityName + ": " + functionName + ", " + Message);
+                    tw.Close();
+                }
+            }
+            catch (Exception)
+            {
+                // The log is only diagnostic: one that can't be written must not fault the workflow.
             }
             return;
         }

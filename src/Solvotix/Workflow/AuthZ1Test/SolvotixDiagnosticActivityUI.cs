@@ -166,10 +166,17 @@ namespace SolvoTix.ILM.Activities
  
          private void SimpleLogFunction(string functionName, string Message, EventLogEntryType type, int eventID, short category)
         {
-            using (StreamWriter tw = new System.IO.StreamWriter("C:\\MyErrorLog.txt", true))
+            try
             {
-                tw.WriteLine(DateTime.Now.ToString("yyyy-MM-dd hh:mm:ss") + ", " + functionName + ", " + Message);
-                tw.Close();
+                using (StreamWriter tw = new System.IO.StreamWriter("C:\\MyErrorLog.txt", true))
+                {
+                    tw.WriteLine(DateTime.Now.ToString("yyyy-MM-dd hh:mm:ss") + ", " + functionName + ", " + Message);
+                    tw.Close();
+                }
+            }
+            catch (Exception)
+            {
+                // The log is only diagnostic: one that can't be written must not stop the part.
             }
         }
 
