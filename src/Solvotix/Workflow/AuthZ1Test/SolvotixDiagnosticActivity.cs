@@ -89,9 +89,9 @@ namespace SolvoTix.Workflow.Activities
                 }
 
                 SimpleLogFunction("Cycle Through the Workflow Dictionary", "", EventLogEntryType.Information, 10002, 100);
-                foreach (var numbers in workflow.WorkflowDictionary)                                                     //iterate throught the WorkflowDictionary entries
+                foreach (var entry in workflow.WorkflowDictionary)                                                       //iterate throught the WorkflowDictionary entries
                 {
-                    SimpleLogFunction("Dictionary Entry (\"" + numbers.Key + "\")", " = \"" + numbers.Value.ToString() + "\"", EventLogEntryType.Information, 10002, 100);
+                    SimpleLogFunction("Dictionary Entry (\"" + entry.Key + "\")", " = \"" + entry.Value.ToString() + "\"", EventLogEntryType.Information, 10002, 100);
                 }
             }
             catch (Exception ex)
